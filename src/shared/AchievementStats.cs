@@ -185,4 +185,32 @@ namespace Prirotra.Shared
       }
     }
   }
+
+  // The progression's stages, in the order their bosses are met; a stage's value is that of the
+  // boss whose defeat reveals it (Stages.RevealedBy).
+  internal enum Stage
+  {
+    Meadows,
+    BlackForest,
+    Swamp,
+    Mountain,
+    Plains,
+    Mistlands,
+    Ashlands,
+    DeepNorth,
+  }
+
+  // The bosses in BossProgress.EnemyNames order, after None.
+  internal enum Boss
+  {
+    None,
+    Eikthyr,
+    Elder,
+    Bonemass,
+    Moder,
+    Yagluth,
+    Queen,
+    Fader,
+    FrozenKing,
+  }
 }

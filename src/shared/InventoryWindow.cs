@@ -15,6 +15,14 @@ namespace Prirotra.Shared
     public EntryState State;
   }
 
+  // Done and Missing show the entry, Done in colour; Hidden shows only that something is there.
+  internal enum EntryState
+  {
+    Done,
+    Missing,
+    Hidden,
+  }
+
   // A window listed in the inventory UI's button row, built by copying the game's own Trophies
   // window (and its button): same layout, scroll, fonts and icons. Only the close wiring and
   // the contents differ.
