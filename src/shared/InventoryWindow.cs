@@ -148,7 +148,7 @@ namespace Prirotra.Shared
 
       // Tooltip and icon are Valheim's own.
       UITooltip tip = copy.GetComponent<UITooltip>();
-      if (tip != null) tip.Set(_title, _tooltip, null, default(Vector2));
+      if (tip != null) tip.Set(_title, _tooltip);
       Image icon = copy.transform.Find("Image")?.GetComponent<Image>();
       Sprite sprite = _buttonIcon?.Invoke();
       if (icon != null && sprite != null)
