@@ -56,7 +56,7 @@ namespace Prirotra.Shared
       float broad = Mathf.PerlinNoise(x * 0.07f + 3.1f, y * 0.07f + 7.7f);
       float grain = Mathf.PerlinNoise(x * 0.19f + 11.3f, y * 0.19f + 1.9f);
       float noise = broad * 0.6f + grain * 0.4f;
-      float value = Mathf.Lerp(Thinnest, Thickest, noise);
+      float value = Mathf.Lerp(NoiseLow, NoiseHigh, noise);
       // Light from the left, falling off to the right.
       value *= Mathf.Lerp(Sunlit, Shadowed, x / (float)Size);
       float edge = distance[y * Size + x];
@@ -72,8 +72,8 @@ namespace Prirotra.Shared
       return value;
     }
 
-    private static readonly float Thinnest = 0.78f; // Darkest noise value.
-    private static readonly float Thickest = 1f;
+    private static readonly float NoiseLow = 0.78f; // Darkest noise value.
+    private static readonly float NoiseHigh = 1f;
     private static readonly float Sunlit = 1f;      // Left edge of the icon.
     private static readonly float Shadowed = 0.86f; // Right edge of the icon.
     private const float Rim = 2.5f;                 // Width of the band along the edge.
