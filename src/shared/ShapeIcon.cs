@@ -79,14 +79,14 @@ namespace Prirotra.Shared
     private const float Rim = 2.5f;                 // Width of the band along the edge.
     private static readonly float RimDark = 0.55f;  // How dark the band is by the outline.
     private const float DeepFrom = 6f, DeepTo = 8f; // The ring after the band.
-    private const float DeepReach = 5f;             // How far DeepNearby looks.
+    private const int DeepReach = 5;                // How far DeepNearby looks.
     private static readonly float Deepen = 0.62f;   // And how dark that ring gets.
 
     // true if any pixel within DeepReach is at least 13px from the edge.
     private static bool DeepNearby(float[] distance, int x, int y)
     {
-      for (int dy = -(int)DeepReach; dy <= DeepReach; dy++)
-      for (int dx = -(int)DeepReach; dx <= DeepReach; dx++)
+      for (int dy = -DeepReach; dy <= DeepReach; dy++)
+      for (int dx = -DeepReach; dx <= DeepReach; dx++)
       {
         int nx = x + dx, ny = y + dy;
         if (nx < 0 || ny < 0 || nx >= Size || ny >= Size) continue;
