@@ -134,7 +134,7 @@ public static class ZInput
   public static void Press(string button) { s_down.Add(button); }
   public static void Reset() { s_down.Clear(); }
   public static bool GetButtonDown(string name) { return s_down.Contains(name); }
-  public static bool GetKeyDown(KeyCode key, bool logWarning = true) { return s_down.Contains(key.ToString()); }
+  public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key.ToString()); }
 }
 
 public class Character : MonoBehaviour

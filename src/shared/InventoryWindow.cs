@@ -244,7 +244,7 @@ namespace Prirotra.Shared
     public bool HandleEscape()
     {
       if (!IsOpen) return false;
-      if (!ZInput.GetButtonDown("JoyButtonB") && !ZInput.GetKeyDown(KeyCode.Escape, true)) return false;
+      if (!ZInput.GetButtonDown("JoyButtonB") && !ZInput.GetKeyDown(KeyCode.Escape)) return false;
       Close();
       return true;
     }
