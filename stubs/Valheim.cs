@@ -119,7 +119,7 @@ public class UITooltip : MonoBehaviour
   public string m_topic;
   public string m_text;
 
-  public void Set(string topic, string text, RectTransform anchor = null, Vector2 fixedPosition = default(Vector2))
+  public void Set(string topic, string text)
   {
     m_topic = topic;
     m_text = text;
